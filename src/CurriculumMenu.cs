@@ -1,3 +1,4 @@
+using Channel.Lobby;
 using UnityEngine;
 using System;
 using System.Linq;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
+using Channel.Lobby;
 using UnityEngine;
 
 public class CurriculumProvider : MonoBehaviour

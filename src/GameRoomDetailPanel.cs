@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Channel.Lobby;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Xml.Linq;
+using Channel;
+using Channel.Lobby;
 using UnityEngine;
 using UnityEngine.Networking;
 

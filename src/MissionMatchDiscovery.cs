@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using Channel.Lobby;
 using UnityEngine;
 
 /// <summary>
@@ -23,8 +24,9 @@ public class MissionMatchDiscovery : IMatchSource
 		Mission = mission;
 		gameRoomsByMatchId = new Dictionary<int, GameRoom>();
 		discoveryService = service;
-		// The timer fires once immediately (0 initial wait), and each Stopped event triggers a
-		// refresh. Later intervals come from SecondsBetweenRefresh, not refreshFrequency.
+		SecondsBetweenRefresh = refreshFrequency;
+		// The first refresh comes after refreshFrequency seconds, and each Stopped event triggers a
+		// refresh. Later intervals come from SecondsBetweenRefresh.
 		refreshTimer = new Timer(time, refreshFrequency, 0f);
 		refreshTimer.Stopped += (sender, e) => Refresh();
 		refreshTimer.Start();

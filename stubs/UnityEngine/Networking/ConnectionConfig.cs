@@ -1,0 +1,58 @@
+// Stand-in for Unity's UNET transport settings: ConnectionConfig (kept, with Unity's documented
+// defaults; TCP here only uses ConnectTimeout and MaxConnectionAttempt), QosType, ConnectionAcksType, NetworkError.
+using System.Collections.Generic;
+
+namespace UnityEngine.Networking
+{
+    public enum QosType
+    {
+        Unreliable, UnreliableFragmented, UnreliableSequenced, Reliable, ReliableFragmented, ReliableSequenced,
+        StateUpdate, ReliableStateUpdate, AllCostDelivery, UnreliableFragmentedSequenced, ReliableFragmentedSequenced
+    }
+
+    public enum ConnectionAcksType { Acks32 = 1, Acks64 = 2, Acks96 = 3, Acks128 = 4 }
+
+    public enum NetworkError
+    {
+        Ok, WrongHost, WrongConnection, WrongChannel, NoResources, BadMessage, Timeout, MessageToLong,
+        WrongOperation, VersionMismatch, CRCMismatch, DNSFailure
+    }
+
+    public class ConnectionConfig
+    {
+        readonly List<QosType> channels = new List<QosType>();
+
+        public ushort PacketSize { get; set; } = 1440;
+        public ushort FragmentSize { get; set; } = 500;
+        public uint ResendTimeout { get; set; } = 1200;
+        public uint DisconnectTimeout { get; set; } = 2000;
+        public uint ConnectTimeout { get; set; } = 2000;
+        public uint MinUpdateTimeout { get; set; } = 10;
+        public uint PingTimeout { get; set; } = 500;
+        public uint AllCostTimeout { get; set; } = 20;
+        public byte NetworkDropThreshold { get; set; } = 5;
+        public byte OverflowDropThreshold { get; set; } = 5;
+        public byte MaxConnectionAttempt { get; set; } = 10;
+        public uint AckDelay { get; set; } = 33;
+        public uint SendDelay { get; set; } = 10;
+        public ushort MaxCombinedReliableMessageSize { get; set; } = 100;
+        public ushort MaxCombinedReliableMessageCount { get; set; } = 10;
+        public ushort MaxSentMessageQueueSize { get; set; } = 512;
+        public ConnectionAcksType AcksType { get; set; } = ConnectionAcksType.Acks32;
+        public bool UsePlatformSpecificProtocols { get; set; }
+        public uint InitialBandwidth { get; set; }
+        public float BandwidthPeakFactor { get; set; } = 2f;
+        public ushort WebSocketReceiveBufferMaxSize { get; set; }
+        public uint UdpSocketReceiveBufferMaxSize { get; set; }
+        public string SSLCertFilePath { get; set; }
+        public string SSLPrivateKeyFilePath { get; set; }
+        public string SSLCAFilePath { get; set; }
+
+        // Returns the new channel's id.
+        public byte AddChannel(QosType value)
+        {
+            channels.Add(value);
+            return (byte)(channels.Count - 1);
+        }
+    }
+}
