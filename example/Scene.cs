@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Channel.Lobby;
@@ -92,9 +91,11 @@ public static class Scene
         panel.noteIcon = Blank("Note");
         panel.stopIcon = Blank("Stop");
 
-        // Edits keep the panel's copy of the credentials current (Return signs in with that copy).
-        panel.usernameInput.onValueChanged.AddListener(text => panel.UpdateCredentials());
-        panel.passwordInput.onValueChanged.AddListener(text => panel.UpdateCredentials());
+        // Finished edits keep the panel's copy of the credentials current (Return signs in with that
+        // copy). Not onValueChanged: that also fires when InitializeSigninPanel fills in the
+        // remembered user name, and would then wipe the remembered password before it is filled in.
+        panel.usernameInput.onEndEdit.AddListener(text => panel.UpdateCredentials());
+        panel.passwordInput.onEndEdit.AddListener(text => panel.UpdateCredentials());
         panel.rememberMeToggle.onValueChanged.AddListener(on => panel.UpdateCredentials());
         return panel;
     }
@@ -126,7 +127,7 @@ public static class Scene
         Set(panel, "nameText", Label("MatchName", t, string.Empty));
         Set(panel, "matchRemainderLabelText", Label("RemainderLabel", t, string.Empty));
         Set(panel, "matchRemainderText", Label("Remainder", t, string.Empty));
-        Set(panel, "curriculumText", Label("Curriculum", t, string.Empty));
+        Set(panel, "curriculumText", Wide(Label("Curriculum", t, string.Empty)));
         // GameRoomDetailPanel wires the start and back buttons itself in Awake.
         Set(panel, "matchStartButton", Button("StartMatch", t, "Start match", null));
         Set(panel, "backButton", Button("Back", t, "Back", null));
@@ -230,16 +231,16 @@ public static class Scene
         password.onEndEdit.AddListener(text => panel.SetRoomPassword());
         Set(panel, "passwordInputField", password);
         var showPassword = Button("ShowPassword", t, "Show", panel.PasswordVisibilityButtonPressed);
-        Set(panel, "passwordVisibilityButtonText", showPassword.GetComponentInChildren<Text>());
+        Set(panel, "passwordVisibilityButtonText", showPassword.GetComponentInChildren<Text>(true));
 
         // One line serves both scripts: CurriculumMenu writes the summary, this panel shows it.
-        curriculumLine = Label("CurriculumLine", t, string.Empty);
+        curriculumLine = Wide(Label("CurriculumLine", t, string.Empty));
         Set(panel, "curriculumStatsText", curriculumLine);
         Button("ChooseCurriculum", t, "Choose curriculum", startupMenu.SwitchToCurriculumMenu);
 
         var create = Button("Create", t, "Create", panel.CreateNewGameRoom);
         Set(panel, "createGameroomButton", create);
-        Set(panel, "createGameroomButtonText", create.GetComponentInChildren<Text>());
+        Set(panel, "createGameroomButtonText", create.GetComponentInChildren<Text>(true));
         Set(panel, "cancelButton", Button("Cancel", t, "Cancel", panel.CancelButtonPressed));
 
         Set(panel, "appIcons", new[] { Blank("TowerStormIcon"), Blank("MeltdownIcon"), Blank("VelocityIcon") });
@@ -303,9 +304,9 @@ public static class Scene
         modal.secondaryInputFieldPlaceholderText = Placeholder(modal.secondaryInputField);
         // Display sets the buttons' listeners and captions each time.
         modal.cancelButton = Button("DialogCancel", t, "Cancel", null);
-        modal.cancelButtonCaptionText = modal.cancelButton.GetComponentInChildren<Text>();
+        modal.cancelButtonCaptionText = modal.cancelButton.GetComponentInChildren<Text>(true);
         modal.defaultButton = Button("DialogOK", t, "OK", null);
-        modal.defaultButtonCaptionText = modal.defaultButton.GetComponentInChildren<Text>();
+        modal.defaultButtonCaptionText = modal.defaultButton.GetComponentInChildren<Text>(true);
         return modal;
     }
 
@@ -384,6 +385,14 @@ public static class Scene
         var label = Make(name, parent).AddComponent<Text>();
         label.text = text;
         return label;
+    }
+
+    // A line across the screen: CurriculumMenu and GameRoomDetailPanel shorten a curriculum that
+    // does not fit on one line of it.
+    static Text Wide(Text text)
+    {
+        text.rectTransform.sizeDelta = new Vector2(900f, 30f);
+        return text;
     }
 
     static Button Button(string name, Transform parent, string caption, UnityAction onClick)

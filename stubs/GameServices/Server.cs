@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace GameServices
@@ -23,7 +22,7 @@ namespace GameServices
         string[][] accounts;
         string content;
         HttpListener http;
-        Timer clock;
+        System.Threading.Timer clock;
         int nextRoomId = 1;
 
         public Server(TextWriter log = null) { this.log = log ?? Console.Out; }
@@ -50,7 +49,7 @@ namespace GameServices
             http.Prefixes.Add($"http://127.0.0.1:{port}/");
             http.Start();
             Task.Run(Serve);
-            clock = new Timer(_ => { lock (Gate) foreach (var room in rooms.ToArray()) room.Tick(DateTime.Now); }, null, 250, 250);
+            clock = new System.Threading.Timer(_ => { lock (Gate) foreach (var room in rooms.ToArray()) room.Tick(DateTime.Now); }, null, 250, 250);
             Log($"listening on http://127.0.0.1:{port}/");
         }
 
@@ -71,7 +70,7 @@ namespace GameServices
         // Returns the line it printed.
         public string Command(string line)
         {
-            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return string.Empty;
             lock (Gate)
             {
