@@ -86,6 +86,13 @@ public static class Scene
         panel.passwordReminderButton = Button("ForgotPassword", t, "Forgot password", panel.DisplayPasswordReminderDialog);
         panel.noInternetConnectionGameObject = Label("NoInternet", t, "No internet connection. Trying again...").gameObject;
         panel.noInternetConnectionGameObject.SetActive(false);
+        // The form shows once InitializeSigninPanel has filled it in; until then only the logo and
+        // "Initializing...".
+        foreach (GameObject form in new[] { panel.usernameInput.gameObject, panel.passwordPanelGameObject,
+            panel.rememberMeToggle.gameObject, panel.signinButton.gameObject })
+        {
+            form.SetActive(false);
+        }
         panel.modalPanel = modalPanel;
         panel.cautionIcon = Blank("Caution");
         panel.noteIcon = Blank("Note");
