@@ -47,16 +47,21 @@ public class PlayerLoopTests : IDisposable
 		Assert.False(timer.IsStopped);
 	}
 
-	[Fact]
-	public void ProfileWithoutRememberMeIsRemovedAtQuit()
+	static void QuitSignedIn(bool rememberMe)
 	{
 		var profile = Load<PlayerProfile>();
 		profile.AuthenticatedProfileId = 42;
 		profile.FirstName = "Ada";
 		profile.LastAuthenticatedUserName = "teacher";
 		profile.LastAuthenticatedPassword = "apple";
-		profile.RememberMeOnThisDevice = false;
+		profile.RememberMeOnThisDevice = rememberMe;
 		Player.Quit();
+	}
+
+	[Fact]
+	public void ProfileWithoutRememberMeIsRemovedAtQuit()
+	{
+		QuitSignedIn(false);
 
 		string prefs = File.ReadAllText(prefsFile);
 		Assert.DoesNotContain("TF_FirstName 42", prefs);
@@ -67,17 +72,11 @@ public class PlayerLoopTests : IDisposable
 	[Fact]
 	public void ProfileWithRememberMeIsKeptAndReadBackUnreadableInTheFile()
 	{
-		var profile = Load<PlayerProfile>();
-		profile.AuthenticatedProfileId = 42;
-		profile.FirstName = "Ada";
-		profile.LastAuthenticatedUserName = "teacher";
-		profile.LastAuthenticatedPassword = "apple";
-		profile.RememberMeOnThisDevice = true;
-		Player.Quit();
+		QuitSignedIn(true);
 		Assert.DoesNotContain("apple", File.ReadAllText(prefsFile));
 
 		Player.Reset();
-		profile = Load<PlayerProfile>();
+		var profile = Load<PlayerProfile>();
 		Assert.Equal(42, profile.AuthenticatedProfileId);
 		Assert.Equal("Ada", profile.FirstName);
 		Assert.Equal("teacher", profile.LastAuthenticatedUserName);
