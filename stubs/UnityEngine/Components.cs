@@ -30,9 +30,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Player.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in Player.coroutines) if (c.owner == this && c.routine == routine) c.done = true; }
-        public void StopAllCoroutines() { foreach (var c in Player.coroutines) if (c.owner == this) c.done = true; }
     }
 
     public class YieldInstruction { }
@@ -104,7 +101,6 @@ namespace UnityEngine
     public sealed class Animation : Behaviour, IEnumerable
     {
         List<AnimationState> states = new List<AnimationState>();
-        public void AddClip(AnimationClip clip, string newName) => states.Add(new AnimationState { name = newName, clip = clip });
         public IEnumerator GetEnumerator() => states.GetEnumerator();
     }
 }

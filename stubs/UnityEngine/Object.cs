@@ -142,7 +142,6 @@ namespace UnityEngine
         public Vector3 position { get => m_Position; set => m_Position = value; }
         public Transform parent { get => parentT; set => SetParent(value); }
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         // A path of child names separated by '/', each looked up among direct children.
         public Transform Find(string path)
@@ -158,9 +157,7 @@ namespace UnityEngine
 
         IList Siblings => parentT != null ? (IList)parentT.children : Player.roots;
         object Self => parentT != null ? this : (object)go;
-        public int GetSiblingIndex() => Siblings.IndexOf(Self);
         public void SetAsLastSibling() { var s = Siblings; if (s.Contains(Self)) { s.Remove(Self); s.Add(Self); } }
-        public void SetAsFirstSibling() { var s = Siblings; if (s.Contains(Self)) { s.Remove(Self); s.Insert(0, Self); } }
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }

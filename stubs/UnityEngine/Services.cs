@@ -63,9 +63,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Entries[key] = ('i', value.ToString(CultureInfo.InvariantCulture));
         public static void SetFloat(string key, float value) => Entries[key] = ('f', value.ToString("R", CultureInfo.InvariantCulture));
         public static void SetString(string key, string value) => Entries[key] = ('s', value ?? "");
-        public static bool HasKey(string key) => Entries.ContainsKey(key);
         public static void DeleteKey(string key) => Entries.Remove(key);
-        public static void DeleteAll() => Entries.Clear();
 
         public static void Save()
         {
@@ -137,6 +135,5 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float maximumDeltaTime => 1f / 3f;
-        public static float realtimeSinceStartup => (float)Player.clock.Elapsed.TotalSeconds;
     }
 }

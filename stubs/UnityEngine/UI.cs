@@ -17,7 +17,6 @@ namespace UnityEngine.Events
         internal List<Delegate> listeners = new List<Delegate>();
 
         internal void Add(Delegate call) { if (call != null) listeners.AddRange(call.GetInvocationList()); }
-        internal void Remove(Delegate call) { if (call != null) foreach (var d in call.GetInvocationList()) listeners.RemoveAll(l => l.Equals(d)); }
         public void RemoveAllListeners() => listeners.Clear();
 
         internal UnityEventBase Clone(Func<object, object> map)
@@ -35,14 +34,12 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (UnityAction call in listeners.ToArray()) call(); }
     }
 
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0); }
     }
 }

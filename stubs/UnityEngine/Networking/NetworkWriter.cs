@@ -15,8 +15,6 @@ namespace UnityEngine.Networking
         public void Write(string value) => writer.Write(value ?? "");
         public void Write(bool value) => writer.Write(value);
         public void Write(int value) => writer.Write(value);
-        public void Write(uint value) => writer.Write(value);
-        public void Write(short value) => writer.Write(value);
         public void Write(ushort value) => writer.Write(value);
         public void WritePackedUInt32(uint value) => writer.Write7BitEncodedInt((int)value);
         public byte[] ToArray() { writer.Flush(); return stream.ToArray(); }
@@ -31,8 +29,6 @@ namespace UnityEngine.Networking
         public string ReadString() => reader.ReadString();
         public bool ReadBoolean() => reader.ReadBoolean();
         public int ReadInt32() => reader.ReadInt32();
-        public uint ReadUInt32() => reader.ReadUInt32();
-        public short ReadInt16() => reader.ReadInt16();
         public ushort ReadUInt16() => reader.ReadUInt16();
         public uint ReadPackedUInt32() => (uint)reader.Read7BitEncodedInt();
     }
