@@ -1,6 +1,5 @@
 // Stand-in for a match (game) server: one room's match on its own 127.0.0.1 port; answers message 410 with a 411 MatchSummaryMessage and starts the match on 412.
 using System;
-using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -180,23 +179,20 @@ namespace GameServices
             }
         }
 
-        // Each message: ushort payload length, short message type (little-endian), then the payload.
+        // Messages framed as NetworkFrame writes them.
         async Task Talk(TcpClient client)
         {
             var stream = client.GetStream();
-            var header = new byte[4];
             try
             {
                 while (true)
                 {
-                    await stream.ReadExactlyAsync(header);
-                    await stream.ReadExactlyAsync(new byte[BinaryPrimitives.ReadUInt16LittleEndian(header)]);
-                    short type = BinaryPrimitives.ReadInt16LittleEndian(header.AsSpan(2));
+                    short type = (await NetworkFrame.ReadAsync(stream)).type;
                     byte[] reply = null;
                     lock (server.Gate)
                     {
                         if (type == 412 && phase == "Lobby") Begin("started by the teacher");
-                        else if (type == 410) reply = Frame(411, Summary());
+                        else if (type == 410) reply = NetworkFrame.Write(411, Summary());
                     }
                     if (reply != null) await stream.WriteAsync(reply);
                 }
@@ -204,18 +200,6 @@ namespace GameServices
             catch (Exception) { }
             lock (server.Gate) clients.Remove(client);
             client.Close();
-        }
-
-        static byte[] Frame(short type, MessageBase message)
-        {
-            var writer = new NetworkWriter();
-            message.Serialize(writer);
-            byte[] payload = writer.ToArray();
-            var frame = new byte[4 + payload.Length];
-            BinaryPrimitives.WriteUInt16LittleEndian(frame, (ushort)payload.Length);
-            BinaryPrimitives.WriteInt16LittleEndian(frame.AsSpan(2), type);
-            payload.CopyTo(frame, 4);
-            return frame;
         }
     }
 }

@@ -4,6 +4,7 @@ using System;
 using System.Buffers.Binary;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -48,13 +49,7 @@ namespace UnityEngine.Networking
                 Debug.LogError("NetworkClient Send when not connected to a server");
                 return false;
             }
-            var writer = new NetworkWriter();
-            msg.Serialize(writer);
-            byte[] payload = writer.ToArray();
-            var frame = new byte[4 + payload.Length];
-            BinaryPrimitives.WriteUInt16LittleEndian(frame, (ushort)payload.Length);
-            BinaryPrimitives.WriteInt16LittleEndian(frame.AsSpan(2), msgType);
-            payload.CopyTo(frame, 4);
+            byte[] frame = NetworkFrame.Write(msgType, msg);
             try
             {
                 lock (client)
@@ -99,14 +94,8 @@ namespace UnityEngine.Networking
             try
             {
                 NetworkStream stream = client.GetStream();
-                var header = new byte[4];
                 while (true)
-                {
-                    await stream.ReadExactlyAsync(header);
-                    var payload = new byte[BinaryPrimitives.ReadUInt16LittleEndian(header)];
-                    await stream.ReadExactlyAsync(payload);
-                    received.Enqueue((BinaryPrimitives.ReadInt16LittleEndian(header.AsSpan(2)), payload));
-                }
+                    received.Enqueue(await NetworkFrame.ReadAsync(stream));
             }
             catch (Exception)
             {
@@ -149,6 +138,32 @@ namespace UnityEngine.Networking
                 socket?.Dispose();
                 socket = null;
             }
+        }
+    }
+
+    // The stand-in's wire format, shared with the match servers of stubs/GameServices: each message is a
+    // ushort payload length and a short message type (little-endian), then the payload NetworkWriter wrote.
+    public static class NetworkFrame
+    {
+        public static byte[] Write(short msgType, MessageBase message)
+        {
+            var writer = new NetworkWriter();
+            message.Serialize(writer);
+            byte[] payload = writer.ToArray();
+            var frame = new byte[4 + payload.Length];
+            BinaryPrimitives.WriteUInt16LittleEndian(frame, (ushort)payload.Length);
+            BinaryPrimitives.WriteInt16LittleEndian(frame.AsSpan(2), msgType);
+            payload.CopyTo(frame, 4);
+            return frame;
+        }
+
+        public static async Task<(short type, byte[] payload)> ReadAsync(Stream stream)
+        {
+            var header = new byte[4];
+            await stream.ReadExactlyAsync(header);
+            var payload = new byte[BinaryPrimitives.ReadUInt16LittleEndian(header)];
+            await stream.ReadExactlyAsync(payload);
+            return (BinaryPrimitives.ReadInt16LittleEndian(header.AsSpan(2)), payload);
         }
     }
 }
