@@ -204,19 +204,21 @@ public class LobbyTests : AppTest
 		Create("Teams", true, "click Team game");
 		UntilShown("<Teams Awaiting manual start");
 		int id = RoomId("Teams");
+		// Students join in an order other than their scores'; p1 and p2 tie, and keep their join order.
 		string[] teams = { "Blue", "Red", "Green", "Yellow" };
+		int[] scores = { 30, 30, 40, 50, 60, 70, 80, 90 };
 		for (int i = 0; i < 8; i++)
 		{
 			Services.Command($"join {id} p{i + 1} {teams[i % 4]}");
-			Services.Command($"score {id} p{i + 1} {90 - i * 10}");
+			Services.Command($"score {id} p{i + 1} {scores[i]}");
 		}
-		Services.Command($"leave {id} p2");
+		Services.Command($"leave {id} p7");
 		Open("Teams");
 		Shows("TowerStorm Teams\nAwaiting manual start");
 		Shows("Curriculum: individual (each student chooses their own)");
-		UntilShown("1\np1\n90\n2\np2\n80\n");
-		Shows("8\np8\n20\n");
-		Shows("Blue\n140\nRed\n120\nGreen\n100\nYellow\n80\n");
+		UntilShown("1\np8\n90\n2\np7\n80\n3\np6\n70\n");
+		Shows("7\np1\n30\n8\np2\n30\n");
+		Shows("Yellow\n140\nGreen\n120\nRed\n100\nBlue\n90\n");
 		var leaderboard = Find<Leaderboard>();
 		var entries = leaderboard.GetComponentsInChildren<LeaderboardPlayerEntry>(true);
 		var teamEntries = leaderboard.GetComponentsInChildren<LeaderboardTeamEntry>(true);

@@ -138,6 +138,10 @@ namespace GameServices
         MatchSummaryMessage Summary()
         {
             rematchReported |= rematch != null;
+            // The app ranks players and teams in the order the summary lists them: highest score first, ties in join order.
+            var ranked = players.OrderByDescending(p => p.Score).ToArray();
+            var teams = (Teams ? TeamNames : new string[0])
+                .Select(t => (Name: t, Score: players.Where(p => p.Team == t).Sum(p => p.Score))).OrderByDescending(t => t.Score).ToArray();
             return new MatchSummaryMessage
             {
                 matchId = Id.ToString(),
@@ -149,12 +153,12 @@ namespace GameServices
                 phase = phase,
                 secondsRemaining = SecondsRemaining(DateTime.Now),
                 awaitsManualStart = phase == "Lobby" && settings[8] == "-1",
-                playerNames = players.Select(p => p.Name).ToArray(),
-                playerConnectionStates = players.Select(p => p.Connected).ToArray(),
-                playerScores = players.Select(p => p.Score).ToArray(),
-                playerTeams = players.Select(p => p.Team).ToArray(),
-                teamNames = Teams ? TeamNames : new string[0],
-                teamScores = Teams ? TeamNames.Select(t => players.Where(p => p.Team == t).Sum(p => p.Score)).ToArray() : new int[0],
+                playerNames = ranked.Select(p => p.Name).ToArray(),
+                playerConnectionStates = ranked.Select(p => p.Connected).ToArray(),
+                playerScores = ranked.Select(p => p.Score).ToArray(),
+                playerTeams = ranked.Select(p => p.Team).ToArray(),
+                teamNames = teams.Select(t => t.Name).ToArray(),
+                teamScores = teams.Select(t => t.Score).ToArray(),
                 // Where the automatic rematch of this (ended) match runs, as MatchState.RematchLocation reads it.
                 rematchIpAddress = rematch != null ? "127.0.0.1" : "",
                 rematchPort = rematch?.Port ?? 0,
