@@ -652,12 +652,14 @@ public class CreateGameroomPanel : MonoBehaviour
         ToggleControlsInteractableState(false);
         createGameroomButtonText.text = creatingRoomPhrase;
 
-        roomName = roomNameInputField.text.Trim();
+        // "|" separates the request's fields, so it is kept out of the room name and the password.
+        roomName = roomNameInputField.text.Replace("|", string.Empty).Trim();
         if (roomName == string.Empty) {
             roomName = playerProfile.GameName + "'s room";
         }
 
         // An empty password is sent as the "-1" no-password value.
+        password = password.Replace("|", string.Empty);
         password = (password == string.Empty ? "-1" : password);
 
         // Subjects other than the two listed, and values that are not set, are sent as "-1".
@@ -666,9 +668,7 @@ public class CreateGameroomPanel : MonoBehaviour
         topicId = playerProfile.TopicId > 0 ? playerProfile.TopicId.ToString() : "-1";
         skillIds = playerProfile.SkillIds.Length == 0 ? "-1" : playerProfile.SkillIds.JoinWith(",");
 
-        webService = PlayerPrefs.GetString("TF_SpecifyWebService", "prod");
-        // This overrides the stored choice, so every request is sent with "dev".
-        webService = "dev";
+        webService = PlayerPrefs.GetString("TF_SpecifyWebService", "dev");
 
         // Batch prefix: a leading number with a max value of 10
         // if the batch prefix is missing, create a single room
@@ -691,8 +691,8 @@ public class CreateGameroomPanel : MonoBehaviour
     private void RequestGameRoom(string roomName, int retriesRemaining)
     {
         // The server reads these fields by position, so adding, removing or reordering an entry
-        // changes what every later field means. A room name or password that contains "|" would
-        // shift the fields after it.
+        // changes what every later field means; CreateNewGameRoom keeps "|" out of the room name
+        // and the password.
         string gameRoomRequestString = new[] { roomName,
                                                mapName,
                                                duration,
@@ -747,8 +747,8 @@ public class CreateGameroomPanel : MonoBehaviour
                                            // A busy server is retried after 15 seconds on the same
                                            // retry budget. Example: with 2 retries left, the
                                            // delayed attempt has 1. Once the budget reaches 0, a
-                                           // later failure goes to the no-retries branch.
-                                           if (response.Contains("InstanceNotAvailableException"))
+                                           // busy reply is a failure like any other.
+                                           if (response.Contains("InstanceNotAvailableException") && retriesRemaining > 0)
                                            {
                                                createGameroomButtonText.text = creatingRoomDelayedPhrase;
                                                gameService.AfterSeconds(15.0f, () => RequestGameRoom(roomName, retriesRemaining: retriesRemaining - 1));

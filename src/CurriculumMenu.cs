@@ -100,6 +100,11 @@ public class CurriculumMenu : MonoBehaviour
                     // Replaces the dictionaries built in Awake; if parsing throws, the out fields
                     // and Curricula keep whatever they held before and the error is only logged.
                     this.Curricula = CurriculumProvider.ParseCurricula(curriculumXml, out SubjectsById, out LevelsById, out TopicsById, out SkillsById);
+                    // A menu enabled before the XML arrived was built empty, so it is built again.
+                    if (this.isActiveAndEnabled)
+                    {
+                        this.ReadSubjects();
+                    }
                 }
                 catch (Exception exception)
                 {
@@ -152,8 +157,10 @@ public class CurriculumMenu : MonoBehaviour
         Topic selectedTopic = new Topic();
         List<Skill> selectedSkills = new List<Skill>();
 
-        // Only the skill list is reset here; the subject, level and topic names keep earlier
-        // values, so a name left from a previous selection can pass the empty checks below.
+        // Every name is reset, so only a match found below passes the empty checks.
+        selectedSubjectName = string.Empty;
+        selectedLevelName = string.Empty;
+        selectedTopicName = string.Empty;
         selectedSkillNames = new List<string>();
 
         // loop through all the subjects to find the selected subject id
@@ -744,7 +751,7 @@ public class CurriculumMenu : MonoBehaviour
         this.selectAllSkillsButtonGameObject.GetComponentInChildren<Text>().text = anySelected ? "Deselect all" : "Select all";
 
 
-        // These names let GetSavedCurriculumSelection and the summary use the last populated path.
+        // These names hold the last populated path.
         this.selectedSubjectName = subject.Name;
         this.selectedLevelName = level.LevelId;
         this.selectedTopicName = topic.Name;
@@ -754,7 +761,8 @@ public class CurriculumMenu : MonoBehaviour
     {
         curriculumPanelGameObject.SetActive(true);
         // Loading is asynchronous, so the menu is built only if Curricula is set; it is non-null
-        // from Awake onward, so an empty menu is built if the XML has not arrived yet.
+        // from Awake onward, so an empty menu is built if the XML has not arrived yet, and built
+        // again when it arrives.
         ValidateCurriculumSelection();
         if (this.Curricula != null)
         {

@@ -78,7 +78,10 @@ public class GameRoomDetailPanel : MonoBehaviour
                     // Re-fetches by id so the panel follows the manager's latest state instead of
                     // the old snapshot; the result may be null if the match is no longer known.
                     representedMatch = matchManager.DescribeMatch(representedMatch.MatchId);
-                    UpdateDetails(representedMatch);
+                    if (representedMatch != null)
+                    {
+                        UpdateDetails(representedMatch);
+                    }
                 }
             }
         );
@@ -308,8 +311,9 @@ public class GameRoomDetailPanel : MonoBehaviour
             }
         }
 
-        // preferredHeight is measured with the text already in the field, so the choice depends on
-        // the previous contents. The full skill list is used only while that fits within 28 units.
+        // preferredHeight is measured with the full skill list in the field; that list is kept only
+        // while it fits within 28 units.
+        curriculumText.text = tallCurriculum;
         curriculumText.text = (
             (curriculumText.preferredHeight > 28)
             ? wideCurriculum

@@ -29,8 +29,8 @@ public class GameService : MonoBehaviour
 
     public string TargetEnvironment
     {
-        // Defaults to "prod" when no environment has been stored.
-        get { return PlayerPrefs.GetString(PrefsPrefix + "SpecifyWebService", "prod"); }
+        // Defaults to "dev" when no environment has been stored.
+        get { return PlayerPrefs.GetString(PrefsPrefix + "SpecifyWebService", "dev"); }
         set { PlayerPrefs.SetString(PrefsPrefix + "SpecifyWebService", value); }
     }
 
@@ -150,10 +150,6 @@ public class GameService : MonoBehaviour
 
     protected void SendCommand(string gameID, GameServiceCommand command, string content, Action<string> callback, Action<string> errback)
     {
-        // This overwrites any stored environment on every call, so only the "dev" branch below is
-        // reached.
-        TargetEnvironment = "dev";
-
         string environment = string.Empty;
 
         // For now, we default to the dev server.
@@ -201,13 +197,13 @@ public class GameService : MonoBehaviour
         }
 
         // The field order is game id, then the command code as a three-digit number, then the
-        // content, for example "o=1114|007|..." for a command value of 7.
-        string payload = "o=" + new[] // Orders the presentation of the payload.
+        // content, for example "o=1114|007|..." for a command value of 7, URL-encoded as form data.
+        string payload = "o=" + Uri.EscapeDataString(new[] // Orders the presentation of the payload.
         {
             gameID,
             ((int) command).ToString("D3"),
             content
-        }.JoinWith("|");
+        }.JoinWith("|"));
 
         // You HAVE to convert it into a byte array.
         byte[] payloadBytes = Encoding.UTF8.GetBytes(payload);

@@ -85,10 +85,9 @@ public class ModalPanel : MonoBehaviour
         // Adjust height and width sizes to fit within the bounds of the screen
         if (panelActualWidth > panelMaxWidthBounds || panelActualHeight > panelMaxHeightBounds)
         {
-            // If either side is too large, both sides are replaced. A 1400x500 panel against
-            // 1280x720 bounds becomes 1280x720, so the height also grows to the full bound. The
-            // size is never restored afterwards, so a later smaller dialog keeps it.
-            rt.sizeDelta = new Vector2(panelMaxWidthBounds, panelMaxHeightBounds);
+            // Each side is clamped to its bound. A 1400x500 panel against 1280x720 bounds becomes
+            // 1280x500. The size is never restored afterwards, so a later smaller dialog keeps it.
+            rt.sizeDelta = new Vector2(Mathf.Min(panelActualWidth, panelMaxWidthBounds), Mathf.Min(panelActualHeight, panelMaxHeightBounds));
         }
     }
 

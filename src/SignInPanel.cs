@@ -291,12 +291,12 @@ public class SignInPanel : MonoBehaviour {
 
 			justTheUserName = words[0];
 
-			if (words[1] == "-webservice") {
+			if (words.Length > 2 && words[1] == "-webservice") {
 				string serviceToAccess = words[2];
 
 				PlayerPrefs.SetString("TF_SpecifyWebService", serviceToAccess);
 
-				if (serviceToAccess == "custom") {
+				if (serviceToAccess == "custom" && words.Length > 3) {
 					PlayerPrefs.SetString("TF_CustomServiceUrl", words[3]);
 				}
 				else {

@@ -121,6 +121,11 @@ public class LobbyTests : AppTest
 		UntilShown("<MsTess's room Laps remaining: 2");
 		Shows("4 waiting to start");
 		Assert.Empty(Services.RoomIds("3 Science"));
+		// Form data keeps "&", "+" and "%"; "|", which separates the request's fields, is dropped.
+		Create("Q&A + 100%");
+		Create("Quiz|Night");
+		Assert.Single(Services.RoomIds("Q&A + 100%"));
+		Assert.Single(Services.RoomIds("QuizNight"));
 	}
 
 	[Fact]
@@ -157,12 +162,22 @@ public class LobbyTests : AppTest
 		Assert.Equal(1, Find<MatchManager>().DescribeRoom(RoomId("Times")).worldId);
 		Open("Times");
 		Shows("Curriculum: Math > Grade 3 > Multiplication > Times tables to 10\n");
+		// On a narrower line the skill list would wrap, so the details give the short form.
+		Do("click Back");
+		Find<MainMenuPanel>().detailPanel.transform.Find("Curriculum").GetComponent<RectTransform>().sizeDelta = new Vector2(400f, 30f);
+		Open("Times");
+		Shows("Curriculum: Math > Grade 3 > Multiplication > (multiple skills selected)\n");
 
 		Do("click Back");
 		Do("click CreateGameRoom");
 		Do("click ChooseCurriculum");
 		Shows("[x] Math");
 		Shows("[x] Times tables to 10");
+		// Another subject leaves no level, topic or skills chosen.
+		Do("click Literacy");
+		Do("click Done");
+		Shows("Curriculum: not set (each student chooses their own)");
+		Do("click ChooseCurriculum");
 		Do("click Clear");
 		Assert.DoesNotContain("[x]", Screen);
 		Do("click Done");

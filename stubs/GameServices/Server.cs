@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using System.Web;
 
 namespace GameServices
 {
@@ -146,10 +147,10 @@ namespace GameServices
             catch (Exception) { }
         }
 
-        // Body "o=<game id>|<command as 3 digits>|<content>"; answers "o=@|…" or "o=$|<error code>".
+        // Form field o = "<game id>|<command as 3 digits>|<content>"; answers "o=@|…" or "o=$|<error code>".
         string Pdata(string body)
         {
-            string[] parts = body.StartsWith("o=") ? body.Substring(2).Split('|', 3) : new string[0];
+            string[] parts = HttpUtility.ParseQueryString(body)["o"]?.Split('|', 3) ?? new string[0];
             if (parts.Length < 3 || !int.TryParse(parts[1], out int command)) return "o=$|200";
             string gameId = parts[0], text = parts[2];
             Mission? mission = GameService.GameDetails.Where(d => d.Value.GameId == gameId).Select(d => (Mission?)d.Key).FirstOrDefault();

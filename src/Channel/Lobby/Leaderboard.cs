@@ -103,9 +103,12 @@ namespace Channel.Lobby
                     var team = match.Teams.ElementAt(i);
                     teamEntry.TeamName = team.Name;
                     teamEntry.Score = team.Score;
-                    // Team entries past the current team count are not touched here, so they keep
-                    // their old values until Clear is called.
                     teamEntry.BackgroundColor = this.teamColors[this.teamNames.IndexOf(team.Name)];
+                }
+                // Team entries past the current team count are cleared, like the player slots.
+                for (int i = match.Teams.Count(); i < this.teamEntries.Length; i++)
+                {
+                    this.teamEntries[i].Clear();
                 }
             }
         }

@@ -115,7 +115,7 @@ namespace Channel.Lobby
                     portraitLayer.rectTransform.anchorMin = new Vector2(0.0f, 0.0f);
                     portraitLayer.rectTransform.anchorMax = new Vector2(1.0f, 1.0f);
                     portraitLayer.rectTransform.offsetMin = new Vector2(0.0f, 0.0f);
-                    portraitLayer.rectTransform.offsetMax = new Vector2(1.0f, 1.0f);
+                    portraitLayer.rectTransform.offsetMax = new Vector2(0.0f, 0.0f);
                     return portraitLayer;
                 },
                 (Image image) =>
