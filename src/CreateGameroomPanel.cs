@@ -668,7 +668,7 @@ public class CreateGameroomPanel : MonoBehaviour
         topicId = playerProfile.TopicId > 0 ? playerProfile.TopicId.ToString() : "-1";
         skillIds = playerProfile.SkillIds.Length == 0 ? "-1" : playerProfile.SkillIds.JoinWith(",");
 
-        webService = PlayerPrefs.GetString("TF_SpecifyWebService", "dev");
+        webService = gameService.TargetEnvironment;
 
         // Batch prefix: a leading number with a max value of 10
         // if the batch prefix is missing, create a single room
